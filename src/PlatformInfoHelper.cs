@@ -196,14 +196,14 @@ namespace Helper
             int v1 = osinfo.majorVersion;
             int v2 = osinfo.minorVersion;
 
-            // Windows Mobile 6.1 and 6.5 report a CE 5.x kernel, so major 5 is split by minor
-            // version: 5.0 is plain CE 5.0, 5.1 is WM 6.1 and 5.2 is WM 6.5. Any other pair yields
-            // UnKnow.
+            // Windows Mobile 6.1 and 6.5 both report a CE 5.2 kernel, so 5.2 is split by build
+            // number: WM 6.5 builds start at 21000. 5.0 is plain CE 5.0. Any other pair, such as
+            // 5.1 from Windows Mobile 5.0, yields UnKnow.
             switch (v1)
             {
                 case 5:
                     if (v2 == 0) return EPlatformExID.CE_5_0;
-                    if (v2 == 1) return EPlatformExID.WM_6_1;
+                    if (v2 == 2 && osinfo.buildNumber < 21000) return EPlatformExID.WM_6_1;
                     if (v2 == 2) return EPlatformExID.WM_6_5;
 
                     break;

@@ -1,6 +1,6 @@
 /* Stand-in for the device's coredll.dll: not the real library. It serves the two calls that
    PlatformInfoHelper declares, so the helper runs under Mono, and answers them from the
-   settings COREDLL_VERSION ("major.minor") and COREDLL_PLATFORM_NAME. */
+   settings COREDLL_VERSION ("major.minor" or "major.minor.build") and COREDLL_PLATFORM_NAME. */
 #include <stdio.h>
 #include <stdlib.h>
 
@@ -20,15 +20,16 @@ typedef struct
 int GetVersionEx(OSVersionInfo *osinfo)
 {
     const char *version = getenv("COREDLL_VERSION");
-    int major, minor;
+    int major, minor, build = 0;
 
-    if (version == NULL || sscanf(version, "%d.%d", &major, &minor) != 2)
+    if (version == NULL || sscanf(version, "%d.%d.%d", &major, &minor, &build) < 2)
     {
         return 0;
     }
 
     osinfo->majorVersion = major;
     osinfo->minorVersion = minor;
+    osinfo->buildNumber = build;
     return 1;
 }
 

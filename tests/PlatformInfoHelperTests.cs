@@ -61,7 +61,9 @@ namespace Helper.Tests
         }
 
         [Theory]
-        [InlineData("5.2", "WM_6_5", "WM")]
+        [InlineData("5.2.19202", "WM_6_1", "WM")]
+        [InlineData("5.2.21234", "WM_6_5", "WM")]
+        [InlineData("5.1", "UnKnow", "UnKnow")]
         [InlineData("6.0", "CE_6_0", "CE")]
         [InlineData(null, "UnKnow", "UnKnow")]
         public void PlatformComesFromTheVersion(string version, string platform, string family)
@@ -78,7 +80,7 @@ namespace Helper.Tests
         [InlineData("cp30", "UnKnow")]
         public void ProductOnWMComesFromThePlatformName(string platformName, string product)
         {
-            string[] lines = RunDeviceInfo("240x320", "5.1", platformName, null, null);
+            string[] lines = RunDeviceInfo("240x320", "5.2.19202", platformName, null, null);
 
             Assert.Contains("Product ID: " + product, lines);
             Assert.Contains("Product name: " + product, lines);
