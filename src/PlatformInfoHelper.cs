@@ -193,28 +193,28 @@ namespace Helper
             // the result is UnKnow.
             Core.GetVersionEx(ref osinfo);
 
-            int v1 = osinfo.majorVersion;
-            int v2 = osinfo.minorVersion;
+            int iMajorVersion = osinfo.majorVersion;
+            int iMinorVersion = osinfo.minorVersion;
 
             // Windows Mobile 6.1 and 6.5 both report a CE 5.2 kernel, so 5.2 is split by build
             // number: WM 6.5 builds start at 21000. 5.0 is plain CE 5.0. Any other pair, such as
             // 5.1 from Windows Mobile 5.0, yields UnKnow.
-            switch (v1)
+            switch (iMajorVersion)
             {
                 case 5:
-                    if (v2 == 0) return EPlatformExID.CE_5_0;
-                    if (v2 == 2 && osinfo.buildNumber < 21000) return EPlatformExID.WM_6_1;
-                    if (v2 == 2) return EPlatformExID.WM_6_5;
+                    if (iMinorVersion == 0) return EPlatformExID.CE_5_0;
+                    if (iMinorVersion == 2 && osinfo.buildNumber < 21000) return EPlatformExID.WM_6_1;
+                    if (iMinorVersion == 2) return EPlatformExID.WM_6_5;
 
                     break;
 
                 case 6:
-                    if (v2 == 0) return EPlatformExID.CE_6_0;
+                    if (iMinorVersion == 0) return EPlatformExID.CE_6_0;
 
                     break;
 
                 case 7:
-                    if (v2 == 0) return EPlatformExID.CE_7_0;
+                    if (iMinorVersion == 0) return EPlatformExID.CE_7_0;
 
                     break;
             }
@@ -315,33 +315,33 @@ namespace Helper
             {
                 // GetCEOrigName never returns null and falls back to "Unknow", so Equals here
                 // cannot throw.
-                String shwId1 = GetCEOrigName();
+                String sOrig_name = GetCEOrigName();
 
                 // OrigName is checked before DeviceModel, so a device whose OrigName matches is
                 // identified even when its DeviceModel says otherwise.
-                if (shwId1.Equals("CP55") |
-                    shwId1.Equals("SDP4430"))
+                if (sOrig_name.Equals("CP55") |
+                    sOrig_name.Equals("SDP4430"))
                 {
                     return ETalvavelProductID.CP55;
                 }
 
-                if (shwId1.Equals("Taurus"))
+                if (sOrig_name.Equals("Taurus"))
                 {
                     return ETalvavelProductID.Taurus;
                 }
                 //----------------------------------------------------------
                 // CP60CE
                 //----------------------------------------------------------
-                if (shwId1.Equals("CP60") || shwId1.Equals("CP60CE"))
+                if (sOrig_name.Equals("CP60") || sOrig_name.Equals("CP60CE"))
                 {
                     return ETalvavelProductID.CP60CE;
                 }
                 //----------------------------------------------------------
                 // 9700
                 //----------------------------------------------------------
-                if (shwId1.Equals("9700") |
-                    shwId1.Equals("Taurus") |
-                    shwId1.Equals("CPT9700"))
+                if (sOrig_name.Equals("9700") |
+                    sOrig_name.Equals("Taurus") |
+                    sOrig_name.Equals("CPT9700"))
                 {
                     return ETalvavelProductID.Taurus;
                 }
