@@ -92,9 +92,8 @@ namespace Helper
 
             // Both orientations are accepted, so a rotated screen is classed the same way. Any
             // other resolution, including a scaled one, gives UnKnow.
-            Rectangle r = Screen.PrimaryScreen.Bounds;
-            iScreenWidth = r.Width;
-             iScreenHeight = Screen.PrimaryScreen.Bounds.Height;
+            iScreenWidth = Screen.PrimaryScreen.Bounds.Width;
+            iScreenHeight = Screen.PrimaryScreen.Bounds.Height;
 
             if ((iScreenWidth == 240 && iScreenHeight == 320) ||
                 (iScreenWidth == 320 && iScreenHeight == 240))
@@ -183,8 +182,7 @@ namespace Helper
 
         private static EPlatformExID _GetPlatformExID()
         {
-            Core.OSVersionInfo osinfo;
-            osinfo = new Core.OSVersionInfo();
+            Core.OSVersionInfo osinfo = new Core.OSVersionInfo();
             // GetVersionEx reads this size field to know which struct layout it is filling, so it
             // must be set before the call; the 128-char string makes the struct 5 ints plus 256
             // bytes of characters.
